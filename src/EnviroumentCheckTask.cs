@@ -7,6 +7,7 @@ using System.Xml.Linq;
 
 
 using EVMETOR.Core;
+using EVMETOR.Middleware;
 
 using EVMETOR.PGSQLServer;
 
