@@ -97,11 +97,16 @@ namespace EVMETOR.PGDataTool
                 // Keeps characters up to, but not including, the second double quote, so a quoted
                 // ImagePath yields just the executable. For "C:\pg\bin\pg_ctl.exe" runservice -N x
                 // this keeps "C:\pg\bin\pg_ctl.exe with the leading quote, which is stripped
-                // below.
+                // below. An unquoted ImagePath ends, as Windows reads it, at the first space after
+                // which what is kept names an existing file.
                 int dbQuoteCount = 0;
                 string fullPgsqlFileName = string.Empty;
                 for (int i = 0; i < currentPgsqlPath.Length; i++)
                 {
+                    if (dbQuoteCount == 0 && currentPgsqlPath[i] == ' ' && System.IO.File.Exists(fullPgsqlFileName))
+                    {
+                        break;
+                    }
                     if (currentPgsqlPath[i].ToString() == "\"")
                     {
                         dbQuoteCount += 1;
@@ -115,8 +120,6 @@ namespace EVMETOR.PGDataTool
 
                 PLogger.Log(string.Format("截取到pgsql服务路径[{0}]", fullPgsqlFileName));
 
-                // An unquoted ImagePath has no second quote, so the whole string including
-                // arguments is kept and the file check below fails.
                 fullPgsqlFileName = fullPgsqlFileName.Replace("\"", "");
 
                 if (!System.IO.File.Exists(fullPgsqlFileName))

@@ -6,6 +6,7 @@ using System.Reflection;
 using EVMETOR.Core;
 using EVMETOR.Middleware;
 using EVMETOR.PGSQLServer;
+using Microsoft.Win32;
 using Xunit;
 
 namespace EVMETOR.PGDataTool.Tests
@@ -50,6 +51,22 @@ namespace EVMETOR.PGDataTool.Tests
             // The registered service runs the machine's pg_ctl, so the bin folder switched to it.
             Assert.True(File.Exists(Path.Combine(PgConfig.Current._pgBinPath, "pg_ctl")));
             Assert.Contains("程序运行环境检查 执行1次", File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "PGDataTool.log")));
+
+            // An unquoted service path with arguments still yields the executable's folder.
+            string bin = PgConfig.Current._pgBinPath;
+            RegistryKey service = Registry.LocalMachine.CreateSubKey(@"SYSTEM\CurrentControlSet\services\pgsql");
+            object imagePath = service.GetValue("ImagePath");
+            service.SetValue("ImagePath", Path.Combine(bin, "pg_ctl") + " runservice -N pgsql");
+            PgConfig.Current._pgBinPath = "/nonexistent";
+            try
+            {
+                Assert.True(RunStartupTask());
+                Assert.Equal(bin, PgConfig.Current._pgBinPath);
+            }
+            finally
+            {
+                service.SetValue("ImagePath", imagePath);
+            }
         }
 
         [Fact]
