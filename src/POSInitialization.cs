@@ -97,8 +97,8 @@ namespace EVMETOR.PGDataTool
                 // Keeps characters up to, but not including, the second double quote, so a quoted
                 // ImagePath yields just the executable. For "C:\pg\bin\pg_ctl.exe" runservice -N x
                 // this keeps "C:\pg\bin\pg_ctl.exe with the leading quote, which is stripped
-                // below. An unquoted ImagePath ends, as Windows reads it, at the first space after
-                // which what is kept names an existing file.
+                // below. An unquoted ImagePath ends, as Windows reads it, at the first space where
+                // the characters kept so far name an existing file.
                 int dbQuoteCount = 0;
                 string fullPgsqlFileName = string.Empty;
                 for (int i = 0; i < currentPgsqlPath.Length; i++)
