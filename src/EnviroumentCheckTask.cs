@@ -51,12 +51,12 @@ namespace EVMETOR.PGDataTool
             // such property are ignored.
             IEnumerable<PropertyInfo> enviroumentProperties = typeof(ClientConfig).GetProperties().Where(p => p.CanWrite);
             //从文件加载默认环境变量
-            using (IEnumerator<XElement> soapReqQueue = XDocument
+            using (IEnumerator<XElement> settingElements = XDocument
                 .Load(ClientConfig.Current.Enviroument.ConfigFile).Root.Elements().GetEnumerator())
             {
-                while (soapReqQueue.MoveNext())
+                while (settingElements.MoveNext())
                 {
-                    XElement envSetting = soapReqQueue.Current;
+                    XElement envSetting = settingElements.Current;
 
                     // Name matching is case-sensitive against the XML element name.
                     PropertyInfo enviroumentProperty = enviroumentProperties.Where(p => p.Name.Equals(envSetting.Name.ToString())).SingleOrDefault();
