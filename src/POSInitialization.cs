@@ -159,8 +159,6 @@ namespace EVMETOR.PGDataTool
 
             foreach (var item in instanceOfTasks)
             {
-
-                string taskDescript = string.Format("正在执行初始化:{0}", item.Description);
                 try
                 {
                     Logger.Info(CodeTimer.Time(item.Description, 1, item.Execute).ToString());
