@@ -31,9 +31,6 @@ namespace EVMETOR.PGDataTool
             Application.ThreadException += new ThreadExceptionEventHandler(Application_ThreadException);
 
 
-            Application.EnableVisualStyles();
-            Application.SetCompatibleTextRenderingDefault(false);
-
             // Backup and restore need administrator rights; without them the tool restarts itself
             // through the runas verb.
             if (!new WindowsPrincipal(WindowsIdentity.GetCurrent()).IsInRole(WindowsBuiltInRole.Administrator))
